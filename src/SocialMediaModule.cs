@@ -1,0 +1,55 @@
+using System.Threading.Tasks;
+using DG.Tweening;
+using UnityEngine;
+
+public class SocialMediaModule : EntriesModule<SocialMedia.Entry>
+{
+    public SocialMedia.Entry[] entries;
+
+    private string GetURL()
+    {
+        var url = LauncherManager.instance.configData.SocialMediaURL;
+        return url;
+    }
+
+    /// <summary>
+    /// Entries are fetched once and then cached. Any entries set in the inspector skip the fetch
+    /// entirely.
+    /// </summary>
+    internal override async Task<SocialMedia.Entry[]> GetData()
+    {
+        if (entries.Length > 0)
+        {
+            return entries;
+        }
+        
+        entries = await Https.GetSocialMedia(GetURL());
+        return entries;
+    }
+
+    /// <summary>
+    /// Entries are inserted as first sibling, which reverses the array order on screen.
+    /// </summary>
+    internal override void SpawnEntries(SocialMedia.Entry[] entries)
+    {
+        ClearEntries();
+
+        for (int i = 0; i < entries.Length; i++)
+        {
+            var newsEntryGo = Instantiate(entryTemplate.gameObject, entryHolder);
+            var canvasGroup = newsEntryGo.GetComponent<CanvasGroup>();
+            canvasGroup.alpha = 0;
+            canvasGroup.DOFade(1, .15f);
+
+            var rectTransform = newsEntryGo.GetComponent<RectTransform>();
+            rectTransform.sizeDelta = new Vector2(0, 80);
+            rectTransform.ForceUpdateRectTransforms();
+
+            var newsEntry = newsEntryGo.GetComponent<SocialMediaEntry>();
+            newsEntry.entry = entries[i];
+            newsEntry.icon.sprite = entries[i].sprite;
+
+            newsEntryGo.transform.SetAsFirstSibling();
+        }
+    }
+}
