@@ -178,6 +178,28 @@ public class BuildsManager : MonoBehaviour
     {
         ensuringMoving = true;
 
+        string previous = GetPreviousGameDirectory(gameName);
+        string current = FileHelper.LoadDataFile("GameDirectory", false);
+        string source = (string.IsNullOrEmpty(previous) ? GetDefaultDirectory() : previous) + "/" + gameName;
+        string target = (string.IsNullOrEmpty(current) ? GetDefaultDirectory() : current) + "/" + gameName;
+        if (NormalizePath(source) != NormalizePath(target) && Directory.Exists(source))
+        {
+            ensuringMovingProgress = 0;
+            await Task.Factory.StartNew(() =>
+            {
+                string[] files = Directory.GetFiles(source, "*", SearchOption.AllDirectories);
+                for (int i = 0; i < files.Length; i++)
+                {
+                    string destination = Path.Combine(target, Path.GetRelativePath(source, files[i]));
+                    Directory.CreateDirectory(Path.GetDirectoryName(destination));
+                    File.Move(files[i], destination, true);
+                    ensuringMovingProgress = (i + 1) * 100f / files.Length;
+                }
+                Directory.Delete(source, true);
+            });
+            FileHelper.SaveDataFile(current, "GameDirectoryPrevious");
+        }
+
         ensuringMoving = false;
         Callback();
     }

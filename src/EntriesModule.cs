@@ -40,7 +40,7 @@ public class EntriesModule<T> : NetworkedModule where T : class
         });
     }
 
-    internal void ClearEntries(bool instant, Action onComplete = null)
+    internal void ClearEntries(bool instant = false, Action onComplete = null)
     {
         if (entryHolder == null) return;
         foreach (Transform entry in entryHolder)

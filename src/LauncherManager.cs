@@ -129,5 +129,12 @@ public class LauncherManager : MonoBehaviour
     public async void CheckForUpdates()
     {
         updateRequired = false;
+
+        versions = await Https.GetLauncherVersions(configData.LauncherVersionsURL);
+        if (versions != null && versions.Length > 0 && versions[versions.Length - 1].Version != Application.version)
+        {
+            updateRequired = true;
+            PopupModule.instance.Open(true, "Update Required", "A new version of the launcher is available, please update the launcher to continue.", "Okay", "", null);
+        }
     }
 }

@@ -1,0 +1,11 @@
+using System;
+
+public class Credits
+{
+    [Serializable]
+    public class Entry
+    {
+        public string Role;
+        public string Name;
+    }
+}

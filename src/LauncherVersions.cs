@@ -1,0 +1,10 @@
+using System;
+
+public class LauncherVersions
+{
+    [Serializable]
+    public class LauncherVersion
+    {
+        public string Version;
+    }
+}

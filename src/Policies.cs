@@ -1,0 +1,11 @@
+using System;
+
+public class Policies
+{
+    [Serializable]
+    public class Entry
+    {
+        public string Version;
+        public string URL;
+    }
+}
