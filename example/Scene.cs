@@ -78,7 +78,7 @@ public static class LauncherScene
         lm.versionText = MakeText("Version", side);
         BuildAccount(side);
 
-        lm.topBarAnimator = Add<Animator>("TopBar", main);
+        lm.topBarAnimator = ShowAnimator(Make("TopBar", main));
         lm.headerButtonHolder = Make("HeaderButtons", lm.topBarAnimator.transform).transform;
         var tab = MakeButton("Tab", lm.headerButtonHolder, null).gameObject;
         Make("Selected", tab.transform).SetActive(false);
@@ -232,6 +232,13 @@ public static class LauncherScene
         return toggle;
     }
 
+    static Animator ShowAnimator(GameObject go)
+    {
+        var animator = go.AddComponent<Animator>();
+        animator.SetBool("Show", false);
+        return animator;
+    }
+
     static void Runner(string name, Transform parent, UnityAction action)
     {
         var runner = Add<UnityEventRunner>(name, parent);
@@ -257,9 +264,7 @@ public static class LauncherScene
         var entry = Add<LoadingEntry>("LoadingEntry", parent);
         entry.gameObject.AddComponent<CanvasGroup>();
         entry.animation = entry.gameObject.AddComponent<Animation>();
-        var clip = new AnimationClip { name = "Loading", length = 1 };
-        entry.animation.AddClip(clip, "Loading");
-        entry.animation.clip = clip;
+        entry.animation.AddClip(new AnimationClip { length = 1 }, "Loading");
         return entry.gameObject;
     }
 
@@ -318,7 +323,10 @@ public static class LauncherScene
         fg.foregroundImage = Add<Image>(name + "Image", go.transform);
         fg.headerText = MakeText(name + "Header", go.transform);
         fg.descriptionText = MakeText(name + "Description", go.transform);
-        Runner(name + "Next", go.transform, fg.Refresh);
+        var cycle = go.AddComponent<Animation>();
+        cycle.clip = new AnimationClip { name = "Cycle", length = 5 };
+        cycle.clip.AddEvent(new AnimationEvent { time = 5, functionName = "Refresh" });
+        cycle.wrapMode = WrapMode.Loop;
         return fg;
     }
 
@@ -337,7 +345,7 @@ public static class LauncherScene
         AddButton(am.activeAreaCancelArea.gameObject, () => am.ToggleActive(false));
         am.activeArea = Make("AccountMenuArea", am.loggedIn);
         am.rememberMeToggle = MakeToggle("RememberMe", am.activeArea.transform, am.ToggleRememberMe);
-        am.hideMeToggle = MakeToggle("HideMe", am.activeArea.transform, _ => am.ToggleHideMe());
+        am.hideMeToggle = Add<Toggle>("HideMeCheck", MakeButton("HideMe", am.activeArea.transform, am.ToggleHideMe).transform);
         MakeButton("Logout", am.activeArea.transform, am.Logout);
     }
 
@@ -345,7 +353,7 @@ public static class LauncherScene
     {
         var pa = Add<PatronAdModule>("TierPicker", parent);
         var p = pa.transform;
-        pa.animator = pa.gameObject.AddComponent<Animator>();
+        pa.animator = ShowAnimator(pa.gameObject);
         SetUpList(pa, rankEntry, "Tier");
         pa.headerText = MakeText("TierHeader", p);
         pa.headerCanvasGroup = pa.headerText.gameObject.AddComponent<CanvasGroup>();
@@ -415,7 +423,7 @@ public static class LauncherScene
     {
         var popup = Add<PopupModule>("Popup", parent);
         var p = popup.transform;
-        popup.animator = popup.gameObject.AddComponent<Animator>();
+        popup.animator = ShowAnimator(popup.gameObject);
         popup.titleText = MakeText("PopupTitle", p);
         popup.descriptionText = MakeText("PopupDescription", p);
         popup.confirmButtonText = MakeText("PopupConfirmText", MakeButton("PopupConfirm", p, popup.Confirm).transform);

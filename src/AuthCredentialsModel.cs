@@ -5,7 +5,7 @@ public class AuthCredentialsModel
 {
     public string Fullname;
     public string Title;
-    public int TitleIndex;
+    public int TitleIndex = -1;
     public float TotalDonated;
     public string ProfilePic;
     public string AccessToken;

@@ -18,6 +18,7 @@ namespace UnityEngine
         private static readonly List<Object> pendingDestroy = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static MainThreadContext context = new MainThreadContext();
+        private static Vector2 pointer;
 
         public static IReadOnlyList<GameObject> roots => rootList;
 
@@ -31,7 +32,7 @@ namespace UnityEngine
             Time.time = Time.unscaledTime = Time.deltaTime = 0;
             Input.Reset();
             PlayerPrefs.Reset();
-            Application.quitting = false;
+            Application.isQuitting = false;
             Application.openedURLs.Clear();
             EventSystem.current = null;
             DG.Tweening.DOTween.Clear();
@@ -43,7 +44,7 @@ namespace UnityEngine
         {
             var clock = Stopwatch.StartNew();
             double last = 0;
-            while (!Application.quitting)
+            while (!Application.isQuitting)
             {
                 double now = clock.Elapsed.TotalSeconds;
                 Step((float)(now - last));
@@ -71,6 +72,7 @@ namespace UnityEngine
             }
             while (Input.events.TryDequeue(out Event e))
             {
+                Input.Apply(e);
                 Event.current = e;
                 foreach (Behaviour behaviour in ActiveBehaviours()) Call(behaviour, "OnGUI");
             }
@@ -121,22 +123,12 @@ namespace UnityEngine
 
         public static void MouseMove(float x, float y)
         {
-            Input.mousePosition = new Vector3(x, y);
-            Input.events.Enqueue(new Event { type = Input.held ? EventType.MouseDrag : EventType.MouseMove, mousePosition = new Vector2(x, y) });
+            pointer = new Vector2(x, y);
+            Input.events.Enqueue(new Event { type = EventType.MouseMove, mousePosition = pointer });
         }
 
-        public static void MouseDown()
-        {
-            Input.held = Input.pendingDown = true;
-            Input.events.Enqueue(new Event { type = EventType.MouseDown, mousePosition = Input.mousePosition });
-        }
-
-        public static void MouseUp()
-        {
-            Input.held = false;
-            Input.pendingUp = true;
-            Input.events.Enqueue(new Event { type = EventType.MouseUp, mousePosition = Input.mousePosition });
-        }
+        public static void MouseDown() => Input.events.Enqueue(new Event { type = EventType.MouseDown, mousePosition = pointer });
+        public static void MouseUp() => Input.events.Enqueue(new Event { type = EventType.MouseUp, mousePosition = pointer });
 
         private static bool Blocked(GameObject target)
         {

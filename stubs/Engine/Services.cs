@@ -30,8 +30,7 @@ namespace UnityEngine
     public static class Input
     {
         internal static readonly ConcurrentQueue<Event> events = new ConcurrentQueue<Event>();
-        internal static bool held, pendingDown, pendingUp;
-        private static bool down, up;
+        private static bool held, pendingDown, pendingUp, down, up;
 
         public static Vector3 mousePosition { get; internal set; }
 
@@ -39,6 +38,18 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool GetKey(KeyCode key) => key == KeyCode.Mouse0 && held;
+
+        internal static void Apply(Event e)
+        {
+            mousePosition = e.mousePosition;
+            if (e.type == EventType.MouseDown) held = pendingDown = true;
+            if (e.type == EventType.MouseUp)
+            {
+                held = false;
+                pendingUp = true;
+            }
+            if (held && e.type == EventType.MouseMove) e.type = EventType.MouseDrag;
+        }
 
         internal static void BeginFrame()
         {
@@ -84,7 +95,7 @@ namespace UnityEngine
         public static int targetFrameRate;
         public static event LogCallback logMessageReceived;
         public static readonly List<string> openedURLs = new List<string>();
-        internal static bool quitting;
+        public static bool isQuitting { get; internal set; }
 
         /// <summary>The browser's stand-in: prints the address it would open.</summary>
         public static void OpenURL(string url)
@@ -93,7 +104,7 @@ namespace UnityEngine
             Console.WriteLine("[Browser] Opening " + url);
         }
 
-        public static void Quit() => quitting = true;
+        public static void Quit() => isQuitting = true;
 
         internal static void Log(string message, string stackTrace, LogType type) => logMessageReceived?.Invoke(message, stackTrace, type);
     }
@@ -311,6 +322,8 @@ namespace UnityEngine
         public void AddEvent(AnimationEvent evt) => events.Add(evt);
     }
 
+    public enum WrapMode { Once, Loop }
+
     public class AnimationState
     {
         public string name;
@@ -323,6 +336,8 @@ namespace UnityEngine
     {
         public AnimationClip clip;
         public List<AnimationClip> clips = new List<AnimationClip>();
+        public bool playAutomatically = true;
+        public WrapMode wrapMode;
         [NonSerialized] private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
         [NonSerialized] private AnimationState playing;
 
@@ -351,9 +366,15 @@ namespace UnityEngine
         public bool Play()
         {
             if (clip == null) return false;
-            playing = new AnimationState { name = clip.name, clip = clip };
+            playing = this[clip.name] ?? new AnimationState { name = clip.name, clip = clip };
+            playing.time = 0;
             Advance(0);
             return true;
+        }
+
+        private void OnEnable()
+        {
+            if (playAutomatically) Play();
         }
 
         private void Update() => Advance(Time.deltaTime);
@@ -367,7 +388,9 @@ namespace UnityEngine
             {
                 if ((e.time > from || (from == 0 && e.time == 0)) && e.time <= playing.time) gameObject.SendMessage(e.functionName);
             }
-            if (playing != null && playing.time >= playing.clip.length) playing = null;
+            if (playing == null || playing.time < playing.clip.length) return;
+            if (wrapMode == WrapMode.Loop) playing.time -= playing.clip.length;
+            else playing = null;
         }
     }
 }
