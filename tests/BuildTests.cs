@@ -42,7 +42,7 @@ public class BuildTests
         Builds();
         Assert.True(Click("Interact"));
         Assert.True(Until(() => Text("InteractText").StartsWith("Downloading 0.3.0 (")));
-        Assert.True(Shown("BuildEntry(Clone)/Downloading#0"));
+        Assert.True(Until(() => Shown("BuildEntry(Clone)/Downloading#0")));
         Assert.True(Until(() => Text("InteractText") == "Play (0.3.0)"));
         string game = Path.Combine(BuildsManager.gameDir, "LoK", "0.3.0");
         Assert.True(File.Exists(Path.Combine(game, "LoK-Rebirth.exe")));

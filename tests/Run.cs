@@ -93,6 +93,7 @@ public sealed class Run : IDisposable
         Builds();
         Assert.True(Click("Interact"));
         Assert.True(Until(() => Text("InteractText") == "Play (0.3.0)"));
+        Frames(0.1f);
         return Path.Combine(BuildsManager.gameDir, "LoK", "0.3.0", "LoK-Rebirth.exe");
     }
 

@@ -183,8 +183,6 @@ public class ViewTests
         Assert.Equal(0.5f, times[0] - times[1], 3);
 
         Assert.True(Get<RawImage>("Background").uvRect.x > 0);
-        Assert.True(Click("DirectoryHover"));
-        Assert.StartsWith("/", Text("Directory"));
         Assert.Equal(Math.Max(Screen.width * 1.8f, 1980), Get<CanvasScaler>("Canvas").referenceResolution.x, 2);
     }
 

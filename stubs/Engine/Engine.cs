@@ -106,7 +106,8 @@ namespace UnityEngine
             bool handled = false;
             foreach (IPointerDownHandler handler in target.GetComponents<IPointerDownHandler>()) handled |= Run(() => handler.OnPointerDown(data));
             Selectable selectable = target.GetComponent<Selectable>();
-            if (selectable == null || !selectable.IsInteractable()) return handled;
+            if (selectable == null) return handled;
+            if (!selectable.IsInteractable()) return false;
             if (selectable is Button button) Run(() => button.onClick.Invoke());
             if (selectable is Toggle toggle) Run(() => toggle.isOn = !toggle.isOn);
             return true;

@@ -13,6 +13,8 @@ namespace UnityEngine
         private string objectName = "";
         internal bool destroyed;
 
+        internal bool IsDestroyed => destroyed || (this is Component component && component.gameObject.destroyed);
+
         public virtual string name
         {
             get { return objectName; }

@@ -76,6 +76,7 @@ namespace DG.Tweening
         }
     }
 
+    /// <summary>Tweens run each frame; as in safe mode, a tween whose target was destroyed is killed without callbacks.</summary>
     public static class DOTween
     {
         internal static readonly List<Tween> active = new List<Tween>();
@@ -127,7 +128,8 @@ namespace DG.Tweening
             {
                 foreach (Tween tween in active.ToArray())
                 {
-                    if (active.Contains(tween) && tween.Advance(Time.deltaTime)) active.Remove(tween);
+                    if (tween.target is UnityEngine.Object target && target.IsDestroyed) active.Remove(tween);
+                    else if (active.Contains(tween) && tween.Advance(Time.deltaTime)) active.Remove(tween);
                 }
             }
         }
