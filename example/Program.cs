@@ -135,7 +135,7 @@ public static class Program
         if (text != null && !string.IsNullOrEmpty(text.text))
         {
             var shown = text.text.Replace("\n", "\\n");
-            state.Append(" \"").Append(shown.Length > 120 ? shown.Substring(0, 120) + "..." : shown).Append('"');
+            state.Append(" \"").Append(shown.Length > 200 ? shown.Substring(0, 200) + "..." : shown).Append('"');
         }
         var button = go.GetComponent<Button>();
         if (button != null)

@@ -37,7 +37,7 @@ public static class LauncherScene
         lm.aspectRatio = aspect;
         var c = canvas.transform;
 
-        var templates = Make("Templates", c);
+        var templates = new GameObject("Templates");
         templates.SetActive(false);
         var t = templates.transform;
         loadingTemplate = LoadingTemplate(t);
@@ -112,7 +112,9 @@ public static class LauncherScene
         credits.creditsType = CreditsModule.CreditsType.LoK;
         credits.creditsRoleEntry = creditsRole;
         SetUpList(credits, creditsName, "Credits");
-        var wikiScreen = Add<CanvasGroup>("WikiScreen", g);
+        var wiki = GameScreen("Wiki", Add<CanvasGroup>("WikiScreen", g));
+        wiki.hyperLink = true;
+        wiki.linkType = LauncherModule.GameScreens.LinkType.LoKWiki;
         lm.gameEntries = new[]
         {
             new LauncherModule.GameEntry
@@ -124,11 +126,7 @@ public static class LauncherScene
                     GameScreen("News", newsScreen, gameNews, gameForeground),
                     GameScreen("Builds", buildsScreen, builds),
                     GameScreen("Credits", creditsScreen, credits),
-                    new LauncherModule.GameScreens
-                    {
-                        gameScreenName = "Wiki", canvasGroup = wikiScreen, hyperLink = true,
-                        linkType = LauncherModule.GameScreens.LinkType.LoKWiki, networkedModules = new NetworkedModule[0]
-                    }
+                    wiki
                 }
             }
         };
@@ -141,6 +139,7 @@ public static class LauncherScene
         BuildTerms(c);
         BuildWelcome(c);
         BuildPopup(c);
+        templates.transform.SetParent(c);
 
         var manager = Make("LauncherManager", r).AddComponent<LauncherManager>();
         manager.configURL = configUrl;
@@ -159,18 +158,16 @@ public static class LauncherScene
         {
             path = path.Substring(0, hash);
         }
-        var names = path.Split('/');
         var found = new List<GameObject>();
-        Collect(root == null ? null : root.transform, names, found);
+        if (root != null)
+        {
+            Collect(root.transform, path.Split('/'), found);
+        }
         return index >= 0 && index < found.Count ? found[index] : null;
     }
 
     static void Collect(Transform t, string[] names, List<GameObject> found)
     {
-        if (t == null)
-        {
-            return;
-        }
         var match = true;
         var at = t;
         for (var i = names.Length - 1; i >= 0 && match; i--, at = at.parent)
@@ -227,7 +224,6 @@ public static class LauncherScene
     static Toggle MakeToggle(string name, Transform parent, UnityAction<bool> onChange)
     {
         var toggle = Add<Toggle>(name, parent);
-        toggle.isOn = false;
         toggle.onValueChanged.AddPersistentListener(onChange);
         return toggle;
     }
