@@ -14,7 +14,6 @@ namespace UnityEngine.Networking
         protected byte[] bytes;
 
         public virtual string text => bytes == null ? null : Encoding.UTF8.GetString(bytes);
-        public byte[] data => bytes;
 
         internal virtual void Complete(byte[] body, bool success) => bytes = body;
 

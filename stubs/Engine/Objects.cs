@@ -71,18 +71,6 @@ namespace UnityEngine
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
-        public T GetComponentInChildren<T>()
-        {
-            if (!activeInHierarchy) return default(T);
-            T found = GetComponent<T>();
-            foreach (Transform child in transform)
-            {
-                if (found != null) break;
-                found = child.gameObject.GetComponentInChildren<T>();
-            }
-            return found;
-        }
-
         public void SendMessage(string methodName)
         {
             foreach (var behaviour in GetComponents<MonoBehaviour>()) Engine.Call(behaviour, methodName);
@@ -101,8 +89,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 
         public T GetComponentInParent<T>()
         {

@@ -30,19 +30,17 @@ namespace UnityEngine
     public static class Input
     {
         internal static readonly ConcurrentQueue<Event> events = new ConcurrentQueue<Event>();
-        private static bool held, pendingDown, pendingUp, down, up;
+        private static bool held, pendingUp, up;
 
         public static Vector3 mousePosition { get; internal set; }
 
-        public static bool GetMouseButton(int button) => button == 0 && held;
-        public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool GetKey(KeyCode key) => key == KeyCode.Mouse0 && held;
 
         internal static void Apply(Event e)
         {
             mousePosition = e.mousePosition;
-            if (e.type == EventType.MouseDown) held = pendingDown = true;
+            if (e.type == EventType.MouseDown) held = true;
             if (e.type == EventType.MouseUp)
             {
                 held = false;
@@ -53,15 +51,14 @@ namespace UnityEngine
 
         internal static void BeginFrame()
         {
-            down = pendingDown;
             up = pendingUp;
-            pendingDown = pendingUp = false;
+            pendingUp = false;
         }
 
         internal static void Reset()
         {
             events.Clear();
-            held = pendingDown = pendingUp = down = up = false;
+            held = pendingUp = up = false;
             mousePosition = Vector3.zero;
         }
     }
@@ -114,7 +111,6 @@ namespace UnityEngine
         public static bool isDebugBuild => false;
 
         public static void Log(object message) => Write(message, "", LogType.Log);
-        public static void LogWarning(object message) => Write(message, "", LogType.Warning);
         public static void LogError(object message) => Write(message, "", LogType.Error);
         public static void LogException(Exception exception) => Write(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
 
