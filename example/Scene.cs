@@ -70,7 +70,7 @@ public static class LauncherScene
         lm.selectionIndicator = Make("SelectionIndicator", side).transform;
         lm.selectionIndicator.gameObject.SetActive(false);
         lm.unsubscribedAd = MakeButton("Banner", side, lm.PatreonAd).gameObject;
-        lm.subscribedDisplay = Make("Subscribed", side);
+        lm.subscribedDisplay = MakeButton("Subscribed", side, lm.PatreonAd).gameObject;
         lm.subscribedIcon = Add<Image>("SubscribedIcon", lm.subscribedDisplay.transform);
         lm.subscribedText = MakeText("SubscribedText", lm.subscribedDisplay.transform);
         MakeButton("ZoomIn", side, lm.ZoomIn);

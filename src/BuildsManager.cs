@@ -98,6 +98,8 @@ public class BuildsManager : MonoBehaviour
 
     public static async void Play(string gameName, string version)
     {
+        if (AccountManager.instance.authCredentials == null)
+            AccountManager.instance.authCredentials = new AuthCredentialsModel();
         var analyticsData = new Dictionary<string, object>
         {
             { "name", AccountManager.instance.authCredentials.Fullname },
@@ -206,6 +208,8 @@ public class BuildsManager : MonoBehaviour
 
     public async void Uninstall(string gameName, string version)
     {
+        if (AccountManager.instance.authCredentials == null)
+            AccountManager.instance.authCredentials = new AuthCredentialsModel();
         var analyticsData = new Dictionary<string, object>
         {
             { "name", AccountManager.instance.authCredentials.Fullname },

@@ -116,7 +116,7 @@ public class LauncherModule : MonoBehaviour
 
     public void SelectGameEntry(int index)
     {
-        SelectGameEntry(index, true);
+        SelectGameEntry(index, false);
     }
 
     public void SelectGameEntry(int index, bool playSound = true, bool forceUpdate = false)

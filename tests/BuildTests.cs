@@ -76,6 +76,8 @@ public class BuildTests
         using var run = new Run();
         run.Started();
         Install();
+        run.Started();
+        Builds("Play");
         Assert.True(Click("Interact"));
         Assert.Equal(0, AudioListener.volume);
         Assert.True(Until(() => AnalyticsEvent.sent.Any(e => e.Key == "[END SESSION] LoK-0.3.0")));
@@ -90,6 +92,8 @@ public class BuildTests
         using var run = new Run();
         run.Started();
         string game = Install();
+        run.Started();
+        Builds("Play");
         Assert.True(Until(() => Text("BuildEntry(Clone)/BuildAction/BuildActionText#0") == "Uninstall"));
         Assert.True(Click("BuildEntry(Clone)/BuildAction#0"));
         Assert.True(PopupShows("Are you sure?"));

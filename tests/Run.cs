@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -24,6 +23,9 @@ public sealed class Run : IDisposable
 
     public Run(bool serverUp = true)
     {
+        // The frame loop runs on a pool thread here, not on a main thread of its own as in the
+        // launcher; room in the pool keeps replies and delays from waiting for the pool to grow.
+        ThreadPool.SetMinThreads(16, 16);
         Directory.CreateDirectory(Data);
         foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
             File.Copy(file, Path.Combine(Data, Path.GetFileName(file)));
@@ -79,11 +81,11 @@ public sealed class Run : IDisposable
         Assert.True(Until(() => Shown("LoggedIn") && Text("User") == "Sample Patron"));
     }
 
-    /// <summary>Opens the builds tab and waits for its rows.</summary>
-    public static BuildEntry[] Builds()
+    /// <summary>Opens the builds tab and waits for its rows and the interact button's action.</summary>
+    public static BuildEntry[] Builds(string action = "Download")
     {
         Assert.True(Click("Tab(Clone)#1"));
-        Assert.True(Until(() => Rows<BuildEntry>("BuildsEntries").Length == 3 && Text("InteractText").StartsWith("Download")));
+        Assert.True(Until(() => Rows<BuildEntry>("BuildsEntries").Length == 3 && Text("InteractText").StartsWith(action)));
         return Rows<BuildEntry>("BuildsEntries");
     }
 
@@ -99,27 +101,10 @@ public sealed class Run : IDisposable
 
     public static T[] Rows<T>(string holder) => Find(holder).transform.Cast<Transform>().Select(t => t.GetComponent<T>()).Where(c => c != null).ToArray();
 
-    /// <summary>Runs frames of 50 ms until the condition holds, for at most the given real time.</summary>
-    public static bool Until(Func<bool> condition, double seconds = 15)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!condition())
-        {
-            if (clock.Elapsed.TotalSeconds > seconds) return false;
-            Engine.Step(0.05f);
-            Thread.Sleep(2);
-        }
-        return true;
-    }
+    /// <summary>Runs frames in real time, as the running launcher does, until the condition holds, for at most the given seconds.</summary>
+    public static bool Until(Func<bool> condition, double seconds = 15) => Engine.Run(condition, seconds);
 
-    public static void Frames(float seconds)
-    {
-        for (float t = 0; t < seconds; t += 0.05f)
-        {
-            Engine.Step(0.05f);
-            Thread.Sleep(2);
-        }
-    }
+    public static void Frames(float seconds) => Engine.Run(() => false, seconds);
 
     public static GameObject Find(string path) => LauncherScene.Find(path) ?? throw new ArgumentException("No object " + path);
     public static T Get<T>(string path) => Find(path).GetComponent<T>();

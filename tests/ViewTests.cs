@@ -146,20 +146,24 @@ public class ViewTests
         Assert.True(tiers[2].animator.GetBool("hovering") && !tiers[0].animator.GetBool("hovering"));
         Assert.True(Click("TierConfirm"));
         Assert.EndsWith("/tier-2.html", Application.openedURLs.Last());
+        Assert.True(Click("TierClose"));
+        Assert.False(Get<Animator>("TierPicker").GetBool("Show"));
 
         SignIn();
         Assert.True(!Shown("Banner") && Shown("Subscribed"));
         Assert.Equal("Champion", Text("SubscribedText"));
         Assert.Same(LauncherManager.instance.ranksData[1].sprite, Get<Image>("SubscribedIcon").sprite);
-        Engine.Hover(tiers[0].gameObject);
-        Assert.Equal("Downgrade", Text("TierConfirmText"));
-        Engine.Hover(tiers[1].gameObject);
+        Assert.True(Click("Subscribed"));
+        Assert.True(Get<Animator>("TierPicker").GetBool("Show"));
+        Assert.True(Until(() => Text("TierHeader").StartsWith("Champion")));
         Assert.Equal("Current", Text("TierConfirmText"));
         Assert.False(Get<Button>("TierConfirm").interactable);
         Engine.Hover(tiers[2].gameObject);
         Assert.Equal("Upgrade", Text("TierConfirmText"));
-        Assert.True(Click("TierClose"));
-        Assert.False(Get<Animator>("TierPicker").GetBool("Show"));
+        Engine.Hover(tiers[0].gameObject);
+        Assert.Equal("Downgrade", Text("TierConfirmText"));
+        Assert.True(Click("TierConfirm"));
+        Assert.EndsWith("/tier-0.html", Application.openedURLs.Last());
     }
 
     [Fact]
@@ -175,7 +179,7 @@ public class ViewTests
         played.Clear();
         Assert.True(Engine.Hover(Find("Home")));
         Assert.True(Click("Home"));
-        Assert.Equal(new[] { "hover", "click", "switchViews" }, played.Select(c => c.name));
+        Assert.Equal(new[] { "hover", "click" }, played.Select(c => c.name));
 
         Assert.True(Click("NewsRefresh"));
         Frames(0.05f);

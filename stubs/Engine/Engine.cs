@@ -40,17 +40,22 @@ namespace UnityEngine
 
         public static void Post(Action action) => context.Post(_ => action(), null);
 
-        public static void Run()
+        public static void Run() => Run(() => Application.isQuitting, double.MaxValue);
+
+        /// <summary>Runs frames in real time until the condition holds; false when the seconds pass first.</summary>
+        public static bool Run(Func<bool> until, double seconds)
         {
             var clock = Stopwatch.StartNew();
             double last = 0;
-            while (!Application.isQuitting)
+            while (!until())
             {
+                if (clock.Elapsed.TotalSeconds > seconds) return false;
+                Thread.Sleep(15);
                 double now = clock.Elapsed.TotalSeconds;
                 Step((float)(now - last));
                 last = now;
-                Thread.Sleep(15);
             }
+            return true;
         }
 
         public static void Step(float deltaTime)

@@ -131,22 +131,24 @@ namespace UnityEngine.Networking
                 long length = response.Content.Headers.ContentLength ?? -1;
                 using Stream body = await response.Content.ReadAsStreamAsync(abort.Token);
                 var buffer = new MemoryStream();
+                // The body of an error status is not the handler's download, so it adds no progress.
                 var chunk = new byte[65536];
                 int read;
                 while ((read = await body.ReadAsync(chunk, abort.Token)) > 0)
                 {
                     buffer.Write(chunk, 0, read);
-                    if (length > 0) downloadProgress = (float)buffer.Length / length;
+                    if (length > 0 && !isHttpError) downloadProgress = (float)buffer.Length / length;
                 }
                 downloadHandler?.Complete(buffer.ToArray(), !isHttpError);
-                downloadProgress = 1;
+                if (!isHttpError) downloadProgress = 1;
             }
             catch (Exception e)
             {
                 isNetworkError = true;
                 error = abort.IsCancellationRequested ? "Request aborted" : e.Message;
             }
-            done = true;
+            // As in the engine, a finished request shows as done from the next frame on.
+            Engine.Post(() => done = true);
         }
     }
 }
