@@ -131,12 +131,12 @@ namespace UnityEngine.Networking
                 long length = response.Content.Headers.ContentLength ?? -1;
                 using Stream body = await response.Content.ReadAsStreamAsync(abort.Token);
                 var buffer = new MemoryStream();
-                // The body of an error status is not the handler's download, so it adds no progress.
                 var chunk = new byte[65536];
                 int read;
                 while ((read = await body.ReadAsync(chunk, abort.Token)) > 0)
                 {
                     buffer.Write(chunk, 0, read);
+                    // The body of an error status is not the handler's download, so it adds no progress.
                     if (length > 0 && !isHttpError) downloadProgress = (float)buffer.Length / length;
                 }
                 downloadHandler?.Complete(buffer.ToArray(), !isHttpError);
