@@ -83,14 +83,16 @@ public class AccountModule : NetworkedModule
                 if (tex == null)
                 {
                     Debug.LogError("[Account Module] Could not get your profile picture!");
-                    return;
+                    userIcon.sprite = null;
                 }
+                else
+                {
+                    tex.SetPixels(tex.GetPixels(0, 0, tex.width, tex.height));
+                    tex.Apply(true);
 
-                tex.SetPixels(tex.GetPixels(0, 0, tex.width, tex.height));
-                tex.Apply(true);
-
-                AccountManager.instance.profileSprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-                userIcon.sprite = AccountManager.instance.profileSprite;
+                    AccountManager.instance.profileSprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                    userIcon.sprite = AccountManager.instance.profileSprite;
+                }
             }
 
             string name = AccountManager.instance.authCredentials.Fullname;
@@ -100,7 +102,7 @@ public class AccountModule : NetworkedModule
                 userText.text = "*************";
             else
                 userText.text = name;
-            userIcon.color = new Color(1f, 1f, 1f, 1f);
+            userIcon.color = new Color(1f, 1f, 1f, userIcon.sprite != null ? 1f : 0f);
         }
 
         LauncherModule.instance.RefreshPatreonAd();

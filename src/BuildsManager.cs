@@ -62,7 +62,7 @@ public class BuildsManager : MonoBehaviour
         // For "D:/Lib/Lok/" GetParent gives "D:/Lib/Lok" and its Parent gives "D:/Lib", so gameDir
         // is the root and callers add gameName/version themselves.
         gameDir = Directory.GetParent(baseDir).Parent.FullName;
-        return baseDir;
+        return gameDir;
     }
 
     public static string GetPreviousGameDirectory(string gameName)
@@ -131,22 +131,28 @@ public class BuildsManager : MonoBehaviour
         AudioListener.volume = 0;
 
         // Waiting for exit blocks a worker thread, not the Unity main thread; code after the await
-        // resumes on Unity's synchronization context.
-        await Task.Factory.StartNew(() =>
+        // resumes on Unity's synchronization context. The volume comes back even if the game
+        // fails to start.
+        try
         {
-            var p = new System.Diagnostics.Process
+            await Task.Factory.StartNew(() =>
             {
-                StartInfo = { WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden, CreateNoWindow = true, UseShellExecute = false, FileName = gameFile },
-                EnableRaisingEvents = true
-            };
-            p.Start();
-            p.WaitForExit();
-            var exitCode = p.ExitCode;
+                using var p = new System.Diagnostics.Process
+                {
+                    StartInfo = { WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden, CreateNoWindow = true, UseShellExecute = false, FileName = gameFile },
+                    EnableRaisingEvents = true
+                };
+                p.Start();
+                p.WaitForExit();
+                var exitCode = p.ExitCode;
 
-            return;
-        });
-
-        AudioListener.volume = lastvolume;
+                return;
+            });
+        }
+        finally
+        {
+            AudioListener.volume = lastvolume;
+        }
 
         analyticsData = new Dictionary<string, object>();
 
@@ -230,13 +236,18 @@ public class BuildsManager : MonoBehaviour
 
         // Registered before the await so a repeat call during deletion sees the key.
         activeDeletes.Add(gameName + "_" + version, 0);
-        await Task.Factory.StartNew((object target) =>
+        try
         {
-            Directory.Delete((string)target, true);
-            return;
-        }, path);
-
-        activeDeletes.Remove(gameName + "_" + version);
+            await Task.Factory.StartNew((object target) =>
+            {
+                Directory.Delete((string)target, true);
+                return;
+            }, path);
+        }
+        finally
+        {
+            activeDeletes.Remove(gameName + "_" + version);
+        }
     }
 
     //Download BUILD
@@ -353,12 +364,20 @@ public class BuildsManager : MonoBehaviour
             catch (Exception e)
             {
                 print("Error unzipping: " + e);
-                // On an unzip error the key is dropped, but the code below still deletes the zip
-                // and sends the downloaded event.
+                // On an unzip error the key is dropped, and the partly installed build is removed
+                // below.
                 activeDownloads.Remove(key);
             }
             download.Dispose();
         });
+
+        if (!activeDownloads.ContainsKey(key))
+        {
+            PopupModule.instance.Open(true, "Could not install", "The download was not able to be installed, this may be due to a damaged download or a full disk.", "Continue", "", null);
+            Directory.Delete(destination, true);
+            module.activeBuild = module.activeBuild;//Refresh
+            return;
+        }
 
         Debug.Log("Unzipped into: " + destination);
         File.Delete(zipDestination);

@@ -71,8 +71,8 @@ public class BuildsModule : EntriesModule<BuildVersions.BuildVersion>
                 int minRank = 0;
                 // A negative MinimumRankRequired marks a public build; otherwise the signed-in
                 // account's TitleIndex must be at least the minimum. With no credentials a ranked
-                // build stays locked.
-                for(int i = 0; i < versions.Length; i++)
+                // build stays locked, and so does any build while the list could not be loaded.
+                for(int i = 0; versions != null && i < versions.Length; i++)
                 {
                     if(versions[i].Version == _activeBuild)
                     {
@@ -263,7 +263,7 @@ public class BuildsModule : EntriesModule<BuildVersions.BuildVersion>
         versions = await Https.GetBuildVersions(GetURL());
 
         activeBuild = tempActiveBuild;
-        if (versions != null && activeBuild == "")
+        if (versions != null && versions.Length > 0 && activeBuild == "")
         {
             activeBuild = versions[versions.Length - 1].Version;
         }

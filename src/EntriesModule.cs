@@ -42,7 +42,11 @@ public class EntriesModule<T> : NetworkedModule where T : class
 
     internal void ClearEntries(bool instant = false, Action onComplete = null)
     {
-        if (entryHolder == null) return;
+        if (entryHolder == null || entryHolder.childCount == 0)
+        {
+            onComplete?.Invoke();
+            return;
+        }
         foreach (Transform entry in entryHolder)
         {
             if (instant)

@@ -73,12 +73,12 @@ public class Https
             if (returnData == null)
             {
                 // Removes escape backslashes and line breaks, e.g. [{\"a\":1}] becomes [{"a":1}].
-                // Exceptions from this second parse are not caught.
                 data = data.Replace("\\", string.Empty);
                 data = data.Replace("\n", string.Empty);
                 data = data.Replace("\r", string.Empty);
 
-                returnData = JsonConvert.DeserializeObject<T[]>(data);
+                try { returnData = JsonConvert.DeserializeObject<T[]>(data); }
+                catch (Exception) { }
 
                 // Failed to retrieve data object
                 if (returnData == null)
@@ -96,11 +96,13 @@ public class Https
                     else
                     {
                         Debug.Log($"[HTTPS] Found Cached @ {url}");
+                        data = cacheData;
                     }
                 }
             }
 
-            // The cache stores the string as processed above, not the raw response.
+            // The cache stores the string as processed above, not the raw response, or keeps its
+            // own copy when the response could not be read.
             if (useCache) Https.SaveToCache(url, data);
 
             // returnData is non-null here because every null path has already returned.
@@ -229,18 +231,18 @@ public class Https
         string data = "";
         Config.Data entries = default(Config.Data);
 
-        // Network and parse exceptions are swallowed. entries stays default(Config.Data) when
-        // parsing fails.
+        // Network and parse exceptions are swallowed. A body that does not parse counts as no
+        // body.
         try
         {
             data = await GetStringWebRequest(url);
             entries = JsonConvert.DeserializeObject<Config.Data>(data);
 
         } catch (Exception)
-        { }
+        { data = ""; }
 
-        // The cached config is used only when no body arrived. Any non-empty body replaces
-        // Config.cache, even if it did not parse.
+        // The cached config is used only when no readable body arrived. A body that parsed
+        // replaces Config.cache.
         if (string.IsNullOrEmpty(data))
         {
             // Even when failing, you will not enter offline mode if you have cache
@@ -429,7 +431,7 @@ public class Https
         if (www.isNetworkError || www.isHttpError || www.downloadHandler == null)
         {
             if (fileUrl != "")
-                Debug.LogError("[HTTPS] Network Connection Lost " + www.error + " Data: " + www.downloadHandler.text);
+                Debug.LogError("[HTTPS] Network Connection Lost " + www.error + " Data: " + fileUrl);
 
             // Prevent overlapping
             if (Time.time < promptNoInternet) return null;

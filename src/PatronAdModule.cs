@@ -75,7 +75,7 @@ public class PatronAdModule : EntriesModule<Ranks.Entry>
 
         for (var i = 0; i < rankEntries.Count; i++)
         {
-            if (i == rankIndex)
+            if (rankEntries[i].rank.RankIndex == rankIndex)
             {
                 rankEntries[i].hovering = true;
             }
@@ -148,7 +148,7 @@ public class PatronAdModule : EntriesModule<Ranks.Entry>
         for (int i = 0; i < ranksEntry.Length; i++)
         {
             // Tiers with no URL get no entry, so rankEntries indices can drift from ranksData
-            // indices after a skipped tier.
+            // indices after a skipped tier; Display matches entries by their RankIndex.
             if (ranksEntry[i].URL == "")
             {
                 continue;

@@ -61,12 +61,12 @@ public class PopupModule : MonoBehaviour
     }
 
     /// <summary>
-    /// Confirm invokes the callback with true, and Close then invokes it again with false, so
-    /// callbacks receive both values.
+    /// Confirm invokes the callback with true only; the callback is dropped before Close.
     /// </summary>
     public void Confirm()
     {
         Callback?.Invoke(true);
+        Callback = null;
         instance.Close();
     }
 }

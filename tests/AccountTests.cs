@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using UnityEngine;
@@ -50,9 +51,11 @@ public class AccountTests
         Assert.True(Click("HideMe"));
         Assert.Equal("*************", Text("User"));
 
+        File.Delete(Path.Combine(run.Data, "Profile.png"));
         run.Started();
         Assert.True(Shown("LoggedIn"));
-        Assert.Equal("*************", Text("User"));
+        Assert.True(Until(() => Text("User") == "*************"));
+        Assert.Equal(0, Get<Image>("UserIcon").color.a);
         Assert.Equal("access-2", AccountManager.instance.authCredentials.AccessToken);
         Assert.True(Get<Toggle>("RememberMe").isOn && Get<Toggle>("HideMeCheck").isOn);
 

@@ -32,6 +32,12 @@ public class BuildTests
         Assert.True(Until(() => Text("InteractText") == "Download 0.2.0"));
         Assert.True(Engine.Click(rows[0].viewPostButton.gameObject));
         Assert.EndsWith("/wiki.html", Application.openedURLs.Last());
+
+        File.Delete(Path.Combine(run.Data, "Builds.json"));
+        Https.SaveToCache(LauncherManager.instance.configData.LoKBuildsURL, "");
+        run.Started();
+        Assert.True(Click("Tab(Clone)#1"));
+        Assert.True(Until(() => Text("InteractText") == "Locked for Patrons"));
     }
 
     [Fact]
@@ -68,6 +74,15 @@ public class BuildTests
         Assert.True(Click("Interact"));
         Assert.True(Until(() => PopupShows("Could not download")));
         Assert.True(Until(() => Text("InteractText") == "Download 0.1.0"));
+
+        string game = Path.Combine(BuildsManager.gameDir, "LoK", "0.3.0");
+        Directory.CreateDirectory(Path.Combine(game, "data.pak"));
+        Assert.True(Engine.Click(rows[0].gameObject));
+        Assert.True(Until(() => Text("InteractText") == "Download 0.3.0"));
+        Assert.True(Click("Interact"));
+        Assert.True(Until(() => PopupShows("Could not install") && Text("InteractText") == "Download 0.3.0"));
+        Assert.False(Directory.Exists(game));
+        Assert.DoesNotContain(AnalyticsEvent.sent, e => e.Key == "[DOWNLOADED] LoK-0.3.0");
     }
 
     [Fact]

@@ -33,6 +33,10 @@ public class StartTests
         run.Started();
         Assert.EndsWith("/wiki-fetched.html", LauncherManager.instance.configData.LoKWikiURL);
 
+        File.WriteAllText(Path.Combine(run.Data, "Config.json"), "<html>Down for maintenance</html>");
+        run.Started();
+        Assert.EndsWith("/wiki-fetched.html", LauncherManager.instance.configData.LoKWikiURL);
+
         File.Delete(Path.Combine(run.Data, "Config.json"));
         run.Started();
         Assert.EndsWith("/wiki-fetched.html", LauncherManager.instance.configData.LoKWikiURL);
@@ -110,6 +114,11 @@ public class StartTests
         File.Delete(Path.Combine(run.Data, "LoKNews.json"));
         Assert.True(Click("GameNewsRefresh"));
         Assert.True(Until(() => PopupShows("Connection Lost!")));
+        Assert.True(Until(() => Rows<NewsEntry>("GameNewsEntries").Length == 1));
+        Assert.Equal("Quoted", Rows<NewsEntry>("GameNewsEntries")[0].titleText.text);
+
+        File.WriteAllText(Path.Combine(run.Data, "LoKNews.json"), "Down for maintenance");
+        Assert.True(Click("GameNewsRefresh"));
         Assert.True(Until(() => Rows<NewsEntry>("GameNewsEntries").Length == 1));
         Assert.Equal("Quoted", Rows<NewsEntry>("GameNewsEntries")[0].titleText.text);
     }

@@ -83,6 +83,11 @@ public class ViewTests
         Frames(0.05f);
         Assert.Equal(5, Rows<LoadingEntry>("NewsEntries").Length);
         Assert.True(Until(() => Rows<NewsEntry>("NewsEntries").Length == 3 && Rows<LoadingEntry>("NewsEntries").Length == 0));
+
+        Get<NewsFeedModule>("News").loadingTemplate = null;
+        Engine.Post(() => Click("NewsRefresh"));
+        Frames(0.05f);
+        Assert.True(Until(() => Rows<NewsEntry>("NewsEntries").Length == 3));
     }
 
     [Fact]

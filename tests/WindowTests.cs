@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using static Run;
@@ -30,6 +31,13 @@ public class WindowTests
         Assert.True(Click("PopupConfirm"));
         Frames(1);
         Assert.False(Get<Animator>("Popup").GetBool("Show"));
+
+        var answers = new List<bool>();
+        PopupModule.instance.Open(false, "Are you sure?", "", "Yes", "No", answers.Add);
+        Assert.True(Click("PopupConfirm"));
+        PopupModule.instance.Open(false, "Are you sure?", "", "Yes", "No", answers.Add);
+        Assert.True(Click("PopupCancel"));
+        Assert.Equal(new[] { true, false }, answers);
     }
 
     private static void Mouse(float x, float y, bool? press = null)
