@@ -44,18 +44,18 @@ public class AccountTests
     {
         using var run = new Run(serverUp: false);
         run.StartServer(expiredTokens: true);
+        File.Delete(Path.Combine(run.Data, "Profile.png"));
         run.Started();
         SignIn();
+        Assert.Equal(0, Get<Image>("UserIcon").color.a);
         Assert.True(Click("AccountMenu"));
         Assert.True(Click("RememberMe"));
         Assert.True(Click("HideMe"));
         Assert.Equal("*************", Text("User"));
 
-        File.Delete(Path.Combine(run.Data, "Profile.png"));
         run.Started();
         Assert.True(Shown("LoggedIn"));
-        Assert.True(Until(() => Text("User") == "*************"));
-        Assert.Equal(0, Get<Image>("UserIcon").color.a);
+        Assert.Equal("*************", Text("User"));
         Assert.Equal("access-2", AccountManager.instance.authCredentials.AccessToken);
         Assert.True(Get<Toggle>("RememberMe").isOn && Get<Toggle>("HideMeCheck").isOn);
 

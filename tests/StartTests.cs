@@ -119,6 +119,7 @@ public class StartTests
 
         File.WriteAllText(Path.Combine(run.Data, "LoKNews.json"), "Down for maintenance");
         Assert.True(Click("GameNewsRefresh"));
+        Frames(0.05f);
         Assert.True(Until(() => Rows<NewsEntry>("GameNewsEntries").Length == 1));
         Assert.Equal("Quoted", Rows<NewsEntry>("GameNewsEntries")[0].titleText.text);
     }
