@@ -278,17 +278,17 @@ public class BuildsModule : EntriesModule<BuildVersions.BuildVersion>
     {
         for (int i = 0; i < buildEntries.Length; i++)
         {
-            GameObject newsEntry = Instantiate(entryTemplate.gameObject, entryHolder);
+            GameObject buildEntry = Instantiate(entryTemplate.gameObject, entryHolder);
 
-            CanvasGroup cg = newsEntry.GetComponent<CanvasGroup>();
+            CanvasGroup cg = buildEntry.GetComponent<CanvasGroup>();
             cg.alpha = 0;
             cg.DOFade(1, 0.15f);
 
-            RectTransform rt = newsEntry.GetComponent<RectTransform>();
+            RectTransform rt = buildEntry.GetComponent<RectTransform>();
             rt.sizeDelta = new Vector2(0, 80);
             rt.ForceUpdateRectTransforms();
-            newsEntry.GetComponent<BuildEntry>().Show(buildEntries[i], this);
-            newsEntry.transform.SetAsFirstSibling();
+            buildEntry.GetComponent<BuildEntry>().Show(buildEntries[i], this);
+            buildEntry.transform.SetAsFirstSibling();
         }
     }
 

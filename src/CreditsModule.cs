@@ -37,18 +37,18 @@ public class CreditsModule : EntriesModule<Credits.Entry>
         return await Https.GetCredits(GetURL());
     }
 
-    internal override void SpawnEntries(Credits.Entry[] newsEntries)
+    internal override void SpawnEntries(Credits.Entry[] creditsEntries)
     {
         Dictionary<string, List<string>> credits = new Dictionary<string, List<string>>();
-        for (int i = 0; i < newsEntries.Length; i++)
+        for (int i = 0; i < creditsEntries.Length; i++)
         {
             // Roles keep their first-seen order, because groups are later read back with ElementAt
             // in insertion order.
-            if (!credits.ContainsKey(newsEntries[i].Role))
+            if (!credits.ContainsKey(creditsEntries[i].Role))
             {
-                credits.Add(newsEntries[i].Role, new List<string>());
+                credits.Add(creditsEntries[i].Role, new List<string>());
             }
-            credits[newsEntries[i].Role].Add(newsEntries[i].Name);
+            credits[creditsEntries[i].Role].Add(creditsEntries[i].Name);
         }
 
         // A non-empty patrons text adds a "Patrons" role. Add throws if a credits entry already
@@ -74,17 +74,17 @@ public class CreditsModule : EntriesModule<Credits.Entry>
             List<string> names = credits.ElementAt(i).Value;
             for (int t = 0; t < names.Count; t++)
             {
-                GameObject newsEntry = Instantiate(entryTemplate.gameObject, entryHolder);
+                GameObject nameEntry = Instantiate(entryTemplate.gameObject, entryHolder);
 
-                CanvasGroup cg2 = newsEntry.GetComponent<CanvasGroup>();
+                CanvasGroup cg2 = nameEntry.GetComponent<CanvasGroup>();
                 cg2.alpha = 0;
                 cg2.DOFade(1, 0.15f);
 
-                RectTransform rt2 = newsEntry.GetComponent<RectTransform>();
+                RectTransform rt2 = nameEntry.GetComponent<RectTransform>();
                 rt2.sizeDelta = new Vector2(0, 35);
                 rt2.ForceUpdateRectTransforms();
 
-                newsEntry.GetComponent<Text>().text = names[t];
+                nameEntry.GetComponent<Text>().text = names[t];
             }
         }
     }

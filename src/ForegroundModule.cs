@@ -68,9 +68,9 @@ public class ForegroundModule : EntriesModule<Foregrounds.Entry>
         return entries;
     }
 
-    internal override void SpawnEntries(Foregrounds.Entry[] newsEntries)
+    internal override void SpawnEntries(Foregrounds.Entry[] foregroundEntries)
     {
-        entries = newsEntries;
+        entries = foregroundEntries;
     }
 
     void Start()

@@ -141,32 +141,32 @@ public class PatronAdModule : EntriesModule<Ranks.Entry>
         return LauncherManager.instance.ranksData;
     }
 
-    internal override void SpawnEntries(Ranks.Entry[] ranksEntry)
+    internal override void SpawnEntries(Ranks.Entry[] ranks)
     {
         rankEntries.Clear();
 
-        for (int i = 0; i < ranksEntry.Length; i++)
+        for (int i = 0; i < ranks.Length; i++)
         {
             // Tiers with no URL get no entry, so rankEntries indices can drift from ranksData
             // indices after a skipped tier; Display matches entries by their RankIndex.
-            if (ranksEntry[i].URL == "")
+            if (ranks[i].URL == "")
             {
                 continue;
             }
 
-            var newsEntryGo = Instantiate(entryTemplate.gameObject, entryHolder);
-            var canvasGroup = newsEntryGo.GetComponent<CanvasGroup>();
+            var rankEntryGo = Instantiate(entryTemplate.gameObject, entryHolder);
+            var canvasGroup = rankEntryGo.GetComponent<CanvasGroup>();
             canvasGroup.alpha = 0;
             canvasGroup.DOFade(1, .15f);
 
-            var rectTransform = newsEntryGo.GetComponent<RectTransform>();
+            var rectTransform = rankEntryGo.GetComponent<RectTransform>();
             rectTransform.sizeDelta = new Vector2(0, 35);
             rectTransform.ForceUpdateRectTransforms();
 
-            var newsEntry = newsEntryGo.GetComponent<RankEntry>();
-            newsEntry.rank = ranksEntry[i];
-            newsEntry.adModule = this;
-            rankEntries.Add(newsEntry);
+            var rankEntry = rankEntryGo.GetComponent<RankEntry>();
+            rankEntry.rank = ranks[i];
+            rankEntry.adModule = this;
+            rankEntries.Add(rankEntry);
         }
     }
 }

@@ -36,20 +36,20 @@ public class SocialMediaModule : EntriesModule<SocialMedia.Entry>
 
         for (int i = 0; i < entries.Length; i++)
         {
-            var newsEntryGo = Instantiate(entryTemplate.gameObject, entryHolder);
-            var canvasGroup = newsEntryGo.GetComponent<CanvasGroup>();
+            var socialMediaEntryGo = Instantiate(entryTemplate.gameObject, entryHolder);
+            var canvasGroup = socialMediaEntryGo.GetComponent<CanvasGroup>();
             canvasGroup.alpha = 0;
             canvasGroup.DOFade(1, .15f);
 
-            var rectTransform = newsEntryGo.GetComponent<RectTransform>();
+            var rectTransform = socialMediaEntryGo.GetComponent<RectTransform>();
             rectTransform.sizeDelta = new Vector2(0, 80);
             rectTransform.ForceUpdateRectTransforms();
 
-            var newsEntry = newsEntryGo.GetComponent<SocialMediaEntry>();
-            newsEntry.entry = entries[i];
-            newsEntry.icon.sprite = entries[i].sprite;
+            var socialMediaEntry = socialMediaEntryGo.GetComponent<SocialMediaEntry>();
+            socialMediaEntry.entry = entries[i];
+            socialMediaEntry.icon.sprite = entries[i].sprite;
 
-            newsEntryGo.transform.SetAsFirstSibling();
+            socialMediaEntryGo.transform.SetAsFirstSibling();
         }
     }
 }
