@@ -130,8 +130,7 @@ public class BuildEntry : EntryModule
             {
                 negativeButton.gameObject.SetActive(true);
                 negativeButton.onClick.RemoveAllListeners();
-                string tempKey = key;
-                negativeButton.onClick.AddListener(() => { BuildsManager.activeDownloads[tempKey] = -10; });
+                negativeButton.onClick.AddListener(() => { BuildsManager.activeDownloads[key] = -10; });
                 negativeButtonText.text = "Cancel";
             }
             
@@ -173,7 +172,7 @@ public class BuildEntry : EntryModule
                 statusInstalledObject.SetActive(false);
                 statusDownloadingObject.SetActive(true);
                 progressText.text = (BuildsManager.activeDownloads[key] * 100).ToString("0") + "%";
-                foregroundImage.fillAmount = BuildsManager.activeDownloads[key] / 1;
+                foregroundImage.fillAmount = BuildsManager.activeDownloads[key];
             }
         }else if (BuildsManager.activeDeletes.ContainsKey(key))
         {

@@ -144,7 +144,6 @@ public class BuildsManager : MonoBehaviour
                 };
                 p.Start();
                 p.WaitForExit();
-                var exitCode = p.ExitCode;
 
                 return;
             });

@@ -111,7 +111,7 @@ public class BuildsModule : EntriesModule<BuildVersions.BuildVersion>
                             interactButton.interactable = false;
                             interactButtonText.text = "Downloading " + _activeBuild + " (" + (progress * 100).ToString("0") + "%)";
                             // The fill is inverted, so 0.3 downloaded gives a fill of 0.7.
-                            interactButtonProgress.fillAmount = 1 - progress / 1;
+                            interactButtonProgress.fillAmount = 1 - progress;
                         }
                         
                     }else if (BuildsManager.activeDeletes.ContainsKey(buildType.ToString() + "_" + activeBuild))

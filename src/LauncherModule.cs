@@ -260,12 +260,10 @@ public class LauncherModule : MonoBehaviour
         gameEntries[gameEntryIndex].gameScreens[screenIndex].button.interactable = false;
         gameEntries[gameEntryIndex].gameScreens[screenIndex].button.transform.GetChild(0).gameObject.SetActive(true);
 
-        // Copied to a local for the lambda; zeroing lastUpdateTime makes the module fetch again
-        // instead of reusing recent data.
-        var refreshTemp = forceRefresh;
+        // Zeroing lastUpdateTime makes the module fetch again instead of reusing recent data.
         Array.ForEach(gameEntries[gameEntryIndex].gameScreens[screenIndex].networkedModules, x =>
         {
-            if (refreshTemp)
+            if (forceRefresh)
             {
                 x.lastUpdateTime = 0;
             }

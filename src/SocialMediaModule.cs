@@ -8,8 +8,7 @@ public class SocialMediaModule : EntriesModule<SocialMedia.Entry>
 
     private string GetURL()
     {
-        var url = LauncherManager.instance.configData.SocialMediaURL;
-        return url;
+        return LauncherManager.instance.configData.SocialMediaURL;
     }
 
     /// <summary>
