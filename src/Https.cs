@@ -485,12 +485,12 @@ public class Https
 
     #region Cache Request
     public static string LoadFromCache(string url)
-    { return FileHelper.LoadDataFile(GetURLDirectories(url)); }
+    { return FileHelper.LoadDataFile(GetCacheFileName(url)); }
 
     public static void SaveToCache(string url, string data)
-    { FileHelper.SaveDataFile(data, GetURLDirectories(url)); }
+    { FileHelper.SaveDataFile(data, GetCacheFileName(url)); }
 
-    private static string GetURLDirectories(string url)
+    private static string GetCacheFileName(string url)
     {
         return url.Replace("https://", "").Replace("http://", "").Replace("/", "") + ".cache";
     }

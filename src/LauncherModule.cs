@@ -295,8 +295,8 @@ public class LauncherModule : MonoBehaviour
 
             // A per-iteration copy, so each button's listener keeps its own index rather than the
             // loop's final value.
-            var temp = i;
-            button.onClick.AddListener(() => { SelectGameScreen(temp); });
+            var screenIndex = i;
+            button.onClick.AddListener(() => { SelectGameScreen(screenIndex); });
 
             buttonGO.transform.GetChild(1).GetComponent<Text>().text = gameEntries[gameEntryIndex].gameScreens[i].gameScreenName;
             gameEntries[gameEntryIndex].gameScreens[i].button = button;

@@ -16,7 +16,7 @@ public class WindowModule : MonoBehaviour
     public Texture2D DiagonalRightCursor;
 
     [Header("TEMP")]
-    public UnityEngine.UI.Text text;
+    public Text text;
 
 
     /// <summary>
